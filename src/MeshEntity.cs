@@ -117,19 +117,18 @@ namespace TopSolid.Kernel.DB.D3.Meshes
 		public override Entity MakeOccurrence(Document inDocument, int inId, bool inIsSourceDependent)
 		{
 			MeshEntity meshEntity = new MeshEntity(inDocument, inId);
-			{
-				// An occurrence clears the explicit attributes that its constructor set, so its
-				// colour, transparency and layer come through as implicit values instead of
-				// staying opaque.
-				meshEntity.ExplicitColor = Color.Empty;
-				meshEntity.ExplicitTransparency = Transparency.Empty;
-				meshEntity.ExplicitLayer = TopSolid.Kernel.GR.Attributes.Layer.Empty;
 
-				// The occurrence info is set before the geometry, since the occurrence geometry is
-				// built with the new entity as its owner.
-				meshEntity.OccurrenceInfo = new MeshEntityOccurrenceInfo(meshEntity, this, inIsSourceDependent, Transform.Identity);
-				meshEntity.Geometry = Geometry.MakeOccurrence(meshEntity, Transform.Identity, LevelKey.MakeNextLevelKey());
-			}
+			// An occurrence clears the explicit attributes that its constructor set, so its
+			// colour, transparency and layer come through as implicit values instead of
+			// staying opaque.
+			meshEntity.ExplicitColor = Color.Empty;
+			meshEntity.ExplicitTransparency = Transparency.Empty;
+			meshEntity.ExplicitLayer = TopSolid.Kernel.GR.Attributes.Layer.Empty;
+
+			// The occurrence info is set before the geometry, since the occurrence geometry is
+			// built with the new entity as its owner.
+			meshEntity.OccurrenceInfo = new MeshEntityOccurrenceInfo(meshEntity, this, inIsSourceDependent, Transform.Identity);
+			meshEntity.Geometry = Geometry.MakeOccurrence(meshEntity, Transform.Identity, LevelKey.MakeNextLevelKey());
 			return meshEntity;
 		}
 
